@@ -46,6 +46,24 @@ public class ss_SystemPad : MonoBehaviour
 	public const int PAD_MENU     = (1 << 28);
 
 	/// <summary>
+	/// Camera control names (ss_CameraControl) for the PAD_ bits above.
+	/// </summary>
+	public const int BUTTON_UP_BIT     = PAD_UP;
+	public const int BUTTON_DOWN_BIT   = PAD_DOWN;
+	public const int BUTTON_RIGHT_BIT  = PAD_RIGHT;
+	public const int BUTTON_LEFT_BIT   = PAD_LEFT;
+	public const int BUTTON_CTRL_BIT   = PAD_PAUSE;
+	public const int BUTTON_SHIFT_BIT  = PAD_BUTTON_1;
+	public const int BUTTON_R2_BIT     = PAD_BUTTON_3;
+	public const int BUTTON_SELECT_BIT = PAD_CANCEL;
+	public const int BUTTON_D_BIT      = PAD_NUM_0;
+	public const int BUTTON_U_BIT      = PAD_NUM_8;
+	public const int BUTTON_R_BIT      = PAD_NUM_6;
+	public const int BUTTON_L_BIT      = PAD_NUM_4;
+	public const int BUTTON_K_BIT      = PAD_NUM_2;
+	public const int BUTTON_I_BIT      = PAD_NUM_5;
+
+	/// <summary>
 	/// Order matches the PAD_ bit numbers. None entries are the touch and mouse bits, which are
 	/// filled in below rather than from keys.
 	/// </summary>
