@@ -101,13 +101,13 @@ public class ss_ManageValueCounter : ss_ManageValue {
 
 	//-------------------------------------------------------------
 	public static void GetNumberComma( ref string buf, int val ) {
-		// Appends to buf, so callers must pass an empty string. Negative numbers get misplaced
-		// commas.
+		// Appends to buf, so callers must pass an empty string. A minus sign stays in front.
 		buf += val;
-		int cnt = (buf.Length-1) / 3;
+		int sign = ( val < 0 ) ? 1 : 0;
+		int cnt = (buf.Length-1-sign) / 3;
 		// Length of the leading group; e.g. "1234567" gives cnt 2 and idx 1, producing
 		// "1,234,567".
-		int idx = (buf.Length-4)%3+1;
+		int idx = (buf.Length-4-sign)%3+1+sign;
 		while( cnt > 0 ) {
 			buf = buf.Insert( idx, "," );
 			// Skips the inserted comma plus three digits.
@@ -131,15 +131,10 @@ public class ss_ManageValueCounter : ss_ManageValue {
 
 	//-------------------------------------------------------------
 	public static void GetNumberPeriod( ref string buf, int val, int digit ) {
-		buf += val;
-		// digit is the number of decimals; e.g. 1234 with 2 gives "12.34". When too short there is
-		// no zero padding: 5 with 2 gives "0.5".
-		int idx = buf.Length - digit;
-		if( idx > 0 ) {
-			buf = buf.Insert( idx, "." );
-		} else {
-			buf = buf.Insert( 0, "0." );
-		}
+		// digit is the number of decimals; e.g. 1234 with 2 gives "12.34". When too short, zeros
+		// fill the missing decimals: 5 with 2 gives "0.05"; a minus sign stays in front.
+		string str = ( ""+val ).TrimStart( '-' ).PadLeft( digit+1, '0' );
+		buf += ( ( val < 0 ) ? "-" : "" ) + str.Insert( str.Length - digit, "." );
 	}
 
 	//-------------------------------------------------------------

@@ -276,9 +276,9 @@ public class ss_SyncBase : MonoBehaviour
 	// 接続ユーザーの昇天
 	public void CallSendPersonalDis(int index)
 	{
+		m_client_dis = index;
 		NetworkView view = GetComponent<NetworkView>();
 		view.RPC( "SendPersonalDis", RPCMode.AllBuffered, index  );
-		m_client_dis = index;
 	}
 	[RPC]
 	void SendPersonalDis( int index )

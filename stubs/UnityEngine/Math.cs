@@ -136,7 +136,7 @@ namespace UnityEngine
 		private static float Deg(double rad)
 		{
 			double d = (rad * 180 / Math.PI) % 360;
-			return (float)(d < 0 ? d + 360 : d);
+			return (float)(d < 0 ? d + 360 : d) + 0f;
 		}
 
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }

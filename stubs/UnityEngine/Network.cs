@@ -36,7 +36,8 @@ namespace UnityEngine
 	//===========================================================
 	public static class Network
 	{
-		private static int s_guid = 0;
+		private static int s_runs = 0;
+		private static string s_guid = "guid1";
 		private static HashSet<int> s_sending_off = new HashSet<int>();
 		private static List<KeyValuePair<int, string>> s_buffered = new List<KeyValuePair<int, string>>();
 
@@ -51,12 +52,12 @@ namespace UnityEngine
 		// The buffered calls still kept, which a peer joining later would get.
 		public static IEnumerable<string> buffered { get { return s_buffered.Select(b => b.Value); } }
 
-		// A server with a fresh guid.
+		// A server. A peer keeps one guid for the run, fresh on each Player.Reset.
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
 		{
 			if (peerType != NetworkPeerType.Disconnected) { return NetworkConnectionError.AlreadyConnectedToAnotherServer; }
 			peerType = NetworkPeerType.Server;
-			player = new NetworkPlayer("guid" + (++s_guid));
+			player = new NetworkPlayer(s_guid);
 			Network.connections = new NetworkPlayer[0];
 			return NetworkConnectionError.NoError;
 		}
@@ -66,7 +67,7 @@ namespace UnityEngine
 		{
 			if (peerType != NetworkPeerType.Disconnected) { return NetworkConnectionError.AlreadyConnectedToAnotherServer; }
 			peerType = NetworkPeerType.Client;
-			player = new NetworkPlayer("guid" + (++s_guid));
+			player = new NetworkPlayer(s_guid);
 			connections = new[] { new NetworkPlayer(host.guid) };
 			return NetworkConnectionError.NoError;
 		}
@@ -110,6 +111,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
+			s_guid = "guid" + (++s_runs);
 			peerType = NetworkPeerType.Disconnected;
 			player = new NetworkPlayer();
 			connections = new NetworkPlayer[0];
