@@ -26,12 +26,13 @@ public class ss_uo {
 	//--------------------------------------------
 	// フェード.
 	//--------------------------------------------
+	private static ss_SystemFade GetFade() { return Object.FindObjectOfType(typeof(ss_SystemFade)) as ss_SystemFade; }
 	public static void Fade() {
-		ss_SystemFade	fade	= Object.FindObjectOfType(typeof(ss_SystemFade)) as ss_SystemFade;
+		ss_SystemFade	fade	= GetFade();
 		if(fade) { fade.Fade(); }
 	}
 	public static void FadeIn() {
-		ss_SystemFade	fade	= Object.FindObjectOfType(typeof(ss_SystemFade)) as ss_SystemFade;
+		ss_SystemFade	fade	= GetFade();
 		if(fade) { fade.FadeIn(); }
 	}
 }

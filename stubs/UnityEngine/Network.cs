@@ -78,8 +78,8 @@ namespace UnityEngine
 			peerType = NetworkPeerType.Disconnected;
 			player = new NetworkPlayer();
 			connections = new NetworkPlayer[0];
-			foreach (GameObject go in Player.s_objects.ToArray()) {
-				if (go.activeInHierarchy) { go.SendMessage("OnDisconnectedFromServer", SendMessageOptions.DontRequireReceiver); }
+			foreach (GameObject go in (GameObject[])Object.FindObjectsOfType(typeof(GameObject))) {
+				go.SendMessage("OnDisconnectedFromServer", SendMessageOptions.DontRequireReceiver);
 			}
 		}
 

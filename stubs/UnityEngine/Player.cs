@@ -54,10 +54,7 @@ namespace UnityEngine
 			}
 			Send("LateUpdate");
 			GUI.Pass();
-			foreach (GameObject go in s_objects.ToArray()) {
-				if (!go.activeInHierarchy) { continue; }
-				foreach (AudioSource a in go.transform.GetComponents<AudioSource>()) { a.Advance(deltaTime); }
-			}
+			foreach (AudioSource a in (AudioSource[])Object.FindObjectsOfType(typeof(AudioSource))) { a.Advance(deltaTime); }
 		}
 		internal static void OnGUI() { Send("OnGUI"); }
 
@@ -82,12 +79,8 @@ namespace UnityEngine
 		private static List<MonoBehaviour> Live()
 		{
 			var list = new List<MonoBehaviour>();
-			foreach (GameObject go in s_objects.ToArray()) {
-				if (!go.activeInHierarchy) { continue; }
-				foreach (Component c in go.m_components) {
-					var b = c as MonoBehaviour;
-					if (b != null && b.m_awoken && b.enabled) { list.Add(b); }
-				}
+			foreach (MonoBehaviour b in (MonoBehaviour[])Object.FindObjectsOfType(typeof(MonoBehaviour))) {
+				if (b.m_awoken && b.enabled) { list.Add(b); }
 			}
 			return list;
 		}
