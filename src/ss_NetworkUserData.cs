@@ -316,6 +316,7 @@ public class ss_NetworkUserData : MonoBehaviour
 		// The mine's hp has to be copied back into m_main before the room and personal records are
 		// cleared, or the in-room hp is lost.
 		SetPersonalToMain();
+		m_mine.seat = -1;
 		ResetRoom();
 		ResetPersonal();
 	}
@@ -348,8 +349,6 @@ public class ss_NetworkUserData : MonoBehaviour
 	public static bool SetPersonalToMine()
 	{
 		if(m_mine.seat >= 0) {
-			// This assumes the seat still maps to a user index of 0 or more. A seat of -1 in
-			// seat_user would throw here.
 			PersonalData pd = m_personal[ m_room.seat_user[ m_mine.seat ] ];
 			m_mine.hp = pd.hp;
 			return true;

@@ -76,6 +76,7 @@ public class NetworkJobsTest
 	public void Job32_ConnectionGui_ClientJoinsListedHost()
 	{
 		Begin();
+		Listed("near");
 		Listed("far");
 		System.Array.Clear(UD.m_personal, 0, UD.USER_LIMIT);
 		UD.m_main.level = 5;
@@ -86,10 +87,11 @@ public class NetworkJobsTest
 		Assert.DoesNotContain(null, UD.m_personal);
 		Assert.Equal(1, UD.m_main.level);
 		Assert.Single(Object.FindObjectsOfType(typeof(ss_ConnectGuiMasterServer)));
-		Assert.Equal(new[] { "Start Server", "Room ", "Connect" }, Shown());
+		Assert.Equal(new[] { "Start Server", "Room ", "Connect", "Room ", "Connect" }, Shown());
 		Assert.Equal("Connect:False Retry:0 Host:\nPeer:Disconnected LevelSelect:False", s_debug.text);
 
-		GUI.Click("Connect");
+		// The second listed host's button.
+		GUI.Click("Connect", 1);
 		Host.Frames(2);
 		Assert.Equal("far", Network.connections.Single().guid);
 		Assert.Equal(new[] { "AllBuffered Instantiate(SyncObj)" }, Network.sent);
@@ -183,6 +185,7 @@ public class NetworkJobsTest
 	{
 		ss_SyncBase sync = Serve();
 		UD.AddExp(150);
+		sync.ReserveSeat(2, 0);
 		ss_SyncBase.Disconnect();
 		Assert.Equal(ss_NetworkLevelLoad.ENTRANCE_LEVEL, Application.loadedLevelName);
 		Assert.Equal(NetworkPeerType.Disconnected, Network.peerType);
@@ -197,6 +200,20 @@ public class NetworkJobsTest
 		Assert.Equal(new[] { "Start Server" }, Shown());
 		Assert.Equal(2, UD.m_main.level);
 		Assert.Equal(50, UD.m_main.exp);
+
+		// A second room where the player does not sit: a seat reset gives no seat back, and
+		// leaving again goes back to the entrance.
+		GUI.Click("Start Server");
+		Host.Frames(2);
+		GUI.Click("Go to Stage");
+		Host.Frames(40);
+		Load().GetSync().CallSendResetSeat(1);
+		Host.Frames(1);
+		Assert.Equal(-1, UD.m_mine.seat);
+		Assert.All(UD.m_room.seat_user, u => Assert.Equal(-1, u));
+		ss_SyncBase.Disconnect();
+		Assert.Equal(ss_NetworkLevelLoad.ENTRANCE_LEVEL, Application.loadedLevelName);
+		Assert.Null(GameObject.Find(ss_NetworkLevelLoad.OBJECT_NAME));
 	}
 
 	[Fact]

@@ -30,7 +30,7 @@ public static class NistTimeServer {
 						try { Answer( client, notFound ); } catch ( IOException ) { }
 					}
 				}
-			} catch ( SocketException ) { } catch ( ObjectDisposedException ) { } // listener stopped
+			} catch ( SocketException ) { } catch ( ObjectDisposedException ) { } catch ( InvalidOperationException ) { } // listener stopped
 		} ) { IsBackground = true }.Start();
 		return listener;
 	}

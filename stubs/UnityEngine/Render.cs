@@ -120,17 +120,21 @@ namespace UnityEngine
 		}
 
 		private static string s_click = null;
+		private static int s_click_index = 0;
+		private static int s_click_count = 0;
 		private static List<Item> s_drawing = new List<Item>();
 
 		public static int depth { get; set; }
 		public static List<Item> shown { get; private set; } = new List<Item>();
 
-		// Host hook: the next OnGUI pass returns true from the Button with that text.
-		public static void Click(string text) { s_click = text; }
+		// Host hook: the next OnGUI pass returns true from the Button with that text; index picks
+		// one among several with the same text, counted in drawing order.
+		public static void Click(string text, int index = 0) { s_click = text; s_click_index = index; }
 
 		internal static void Pass()
 		{
 			s_drawing = new List<Item>();
+			s_click_count = 0;
 			Player.OnGUI();
 			shown = s_drawing;
 			s_click = null;
@@ -148,7 +152,7 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text)
 		{
 			s_drawing.Add(new Item { position = position, text = text, button = true });
-			return text == s_click;
+			return text == s_click && s_click_count++ == s_click_index;
 		}
 	}
 
