@@ -48,7 +48,7 @@ public class DateTimeNist
 
             try
             {
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
                     // Stamped before parsing; Now adds the seconds elapsed since this point.
@@ -82,6 +82,11 @@ public class DateTimeNist
                 {
                     Debug.Log("errres.ResponseUri" + webEx.Message);
                 }
+            }
+            catch (Exception ex)
+            {
+                // A reply without the time, or a failed read, also leaves MinValue.
+                Debug.Log("errres.ResponseUri" + ex.Message);
             }
 
             return nistDate;

@@ -141,6 +141,8 @@ public class ss_CameraControl : MonoBehaviour {
 			}
 		}
 
+		if(m_target == null) { return; }
+
 		// モード時変化移動.
 		transform.position		= m_target.transform.position;
 		transform.rotation		= m_target.transform.rotation;

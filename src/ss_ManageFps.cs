@@ -108,7 +108,8 @@ public class ss_ManageFps : MonoBehaviour
 	//  採用しているフレームレートに対する現在のゲーム動作処理担当フレーム数
 	public float GetUpdateFrame()
 	{
-		if(m_load_wait > 0)
+		// Until the first interval is measured the rate is unknown, so the frame counts as one.
+		if(m_load_wait > 0 || m_rate == 0)
 		{
 			return 1.0f;
 		}

@@ -144,9 +144,10 @@ public class ss_ManageValueGauge : ss_ManageValue {
 		SetValue( val, speed, false );
 	}
 	public void SetValue(int val, int speed, bool is_limit_over) {
+		int limit_over = ( is_limit_over && val >= m_max ) ? val - m_max : -1;
 
-		// Setting the same aim again does nothing, keeping the current speed and delay.
-		if( m_aim != val) {
+		// Setting the same aim and carry-over again does nothing, keeping the current speed and delay.
+		if( m_aim != ss_u.Clampi(val, 0, m_max) || m_limit_over != limit_over ) {
 			m_aim = ss_u.Clampi(val, 0, m_max);
 			m_limit_over = -1;
 			if (is_limit_over) {
@@ -169,10 +170,10 @@ public class ss_ManageValueGauge : ss_ManageValue {
 	//-------------------------------------------------------------
 	public void AddValueLimitOver( int val ) {
 		// The difference is taken between the aim and the amount added, not the new aim. The step
-		// is capped at max / MoveFrame.
+		// is capped at max / MoveFrame. A carry-over still pending is added to the new total.
 		int diff = Mathf.Abs( m_aim - val );
 		SetValue(
-			m_aim+val,
+			m_aim+Math.Max( m_limit_over, 0 )+val,
 			ss_u.Clampi( diff / MoveFrame, 1, ss_u.Clampi( m_max / MoveFrame, 1, m_max ) ),
 			true );
 	}

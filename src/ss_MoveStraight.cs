@@ -56,7 +56,7 @@ public class ss_MoveStraight : MonoBehaviour {
 					if ( m_no_return && m_loop ) { 
 						m_move.Reset(); 
 						m_move.Move( m_aim_pos, m_move_frame ); 
-					} else { 
+					} else if ( !m_no_return ) { 
 						m_move.MoveReturn( m_move_frame ); 
 						m_move_enter = false; 
 					} 
@@ -93,6 +93,7 @@ public class ss_MoveStraight : MonoBehaviour {
 			if ( !m_move.IsBusy() ) {
 				m_move_wait_sec = 1; 
 				m_move_wait_time = Time.realtimeSinceStartup; 
+				m_play = true; 
 
 				m_target = info.gameObject; 
 			}

@@ -675,11 +675,11 @@ public class ss_NetworkUserData : MonoBehaviour
 			// Only exist is cleared. The user's net data stays, so GetPersonalEmpty will not hand
 			// out this slot while net.enable is set.
 			m_personal[ user ].exist = false;
-			m_room.seat_user[ seat ] = -1;
 			if( m_mine.seat == seat ) {
-				m_mine.seat = -1;
 				SetPersonalToMain();
+				m_mine.seat = -1;
 			}
+			m_room.seat_user[ seat ] = -1;
 			m_room.seat_update = true;
 			m_room.reset_update = false;
 			return true;
@@ -693,9 +693,10 @@ public class ss_NetworkUserData : MonoBehaviour
 		int user = 0;
 		for(int s=0; s<SEAT_LIMIT; ++s) {
 			if(m_room.seat_user[s] < 0) {
-				// The first user index with no existing record takes the seat. If none is free,
-				// the seat stays empty.
+				// The first user index with no existing record and no connection takes the seat.
+				// If none is free, the seat stays empty.
 				for( int i=0; i<USER_LIMIT; ++i ) {
+					if( m_personal[i].net.enable ) continue;
 					int hp = 100+level*10;
 					if(SetPersonal(
 						(uint)i,

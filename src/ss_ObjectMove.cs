@@ -69,8 +69,8 @@ public class ss_ObjectMove : MonoBehaviour {
 		m_speed.x = ( aim.x - transform.localPosition.x ) / frame; 
 		m_speed.y = ( aim.y - transform.localPosition.y ) / frame; 
 		m_speed.z = ( aim.z - transform.localPosition.z ) / frame; 
-		// A move that is too small is done at once instead of being played out.
-		if ( m_speed.sqrMagnitude >= 0.0001f ) { 
+		// A move that is too small, or one of no frames, is done at once instead of being played out.
+		if ( frame > 0 && ( aim - transform.localPosition ).sqrMagnitude >= 0.0001f ) { 
 			m_frame_aim = frame; 
 			m_aim = aim; 
 			m_frame = 0; 

@@ -48,10 +48,10 @@ public class ss_ParserCsv {
 
 			// 無効行を除去
 			if ( m_line_y > 0 ) { 
-				// A last row with no divider, such as the empty text after a final newline, is
-				// dropped from the count.
+				// A last row with no divider in a text of several columns, or an empty last row such
+				// as the text after a final newline, is dropped from the count.
 				string[] lines = m_text_nl[ m_line_y - 1 ].Split(DIV_C); 
-				if ( lines.Length <= 1 ) { 
+				if ( lines.Length <= 1 && ( m_line_x > 1 || lines[0].Trim().Length == 0 ) ) { 
 					m_line_y --; 
 				} 
 			} 

@@ -97,7 +97,7 @@ public class ss_SystemFade : MonoBehaviour
 		{
 			// スクリーン全体を描画
 			GUI.depth = 1000;
-			GUI.Label(new Rect(-SCR_OFS, -SCR_OFS, Screen.width+SCR_OFS, Screen.height+SCR_OFS), m_texture, m_style);
+			GUI.Label(new Rect(-SCR_OFS, -SCR_OFS, Screen.width+SCR_OFS*2, Screen.height+SCR_OFS*2), m_texture, m_style);
 		}
 	}
 

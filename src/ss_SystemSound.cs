@@ -140,8 +140,8 @@ public class ss_SystemSound : MonoBehaviour
     }
 
     // The current volume is carried over to the next track, so the master volume survives track
-    // changes when there is no fade.
-    float vol = m_bgm.volume;
+    // changes; during a fade the volume it ramps to is carried instead.
+    float vol = (IsBgmFade() == true) ? m_bgm_fade_vol : m_bgm.volume;
     if (IsBgmPlay() == true)
     {
       if (force_stop == true)

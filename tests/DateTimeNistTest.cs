@@ -6,8 +6,8 @@ using Xunit;
 // DateTimeNist asks the NistTime stand-in, reached as a proxy on a free loopback port.
 public class DateTimeNistTest {
 	//=== ===
-	private static DateTime RequestFrom( bool notFound ) {
-		TcpListener server = NistTimeServer.Start( 0, notFound );
+	private static DateTime RequestFrom( bool notFound, string body = null ) {
+		TcpListener server = NistTimeServer.Start( 0, notFound, body );
 		IWebProxy saved = WebRequest.DefaultWebProxy;
 		try {
 			WebRequest.DefaultWebProxy = new WebProxy( "http://127.0.0.1:" + ( (IPEndPoint)server.LocalEndpoint ).Port );
@@ -33,6 +33,8 @@ public class DateTimeNistTest {
 		UnityEngine.Player.Reset();
 		RequestFrom( false ); // a success first, so the 404 must undo it
 		Assert.Equal( DateTime.MinValue, RequestFrom( true ) );
+		Assert.False( DateTimeNist.IsReceived );
+		Assert.Equal( DateTime.MinValue, RequestFrom( false, "<error/>" ) ); // no time in the reply
 		Assert.False( DateTimeNist.IsReceived );
 	}
 }

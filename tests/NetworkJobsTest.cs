@@ -242,7 +242,10 @@ public class NetworkJobsTest
 		Assert.Equal(0, UD.m_room.seat_user[2]);
 		Assert.Equal(2, UD.m_mine.seat);
 
+		// Standing up brings the seat's hp back into the main data.
+		UD.m_personal[0].hp = 40;
 		sync.CallSendStandUp(2);
+		Assert.Equal(40, UD.m_main.hp);
 		Assert.Equal(-1, UD.m_room.seat_user[2]);
 		Assert.Equal(-1, UD.m_mine.seat);
 		Assert.False(UD.m_personal[0].exist);
@@ -454,7 +457,11 @@ public class NetworkJobsTest
 		Assert.Equal(-1, UD.ResetSeat(false));
 		Assert.All(UD.m_room.seat_user, u => Assert.Equal(-1, u));
 
-		// No free slot leaves AI seats empty.
+		// AI seats skip a connected player who is not seated; no free slot leaves them empty.
+		UD.FillSeatAi(1, 0);
+		Assert.Equal(3, UD.m_room.seat_user[0]);
+		Assert.True(UD.m_personal[0].net.enable);
+		UD.ResetSeat(false);
 		for (int n = 0; n < UD.USER_LIMIT; n++) { UD.m_personal[n].exist = true; }
 		UD.FillSeatAi(1, 0);
 		Assert.All(UD.m_room.seat_user, u => Assert.Equal(-1, u));

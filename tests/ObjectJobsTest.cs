@@ -38,7 +38,7 @@ public class ObjectJobsTest {
 		return Host.Add( go, set );
 	}
 	static ss_AnimePatternData Pat( string name, ss_AnimePatternData.Type t, int n ) {
-		var d = new ss_AnimePatternData { Name = name, PlayFormat = t, BaseFrame = 12, UseColor = t == ss_AnimePatternData.Type.PINGPONG };
+		var d = new ss_AnimePatternData { Name = name, PlayFormat = t, BaseFrame = 2, UseColor = t == ss_AnimePatternData.Type.PINGPONG };
 		for ( int i = 0; i < n; i++ ) d.PatternUnit.Add( new ss_AnimePatternUnit { px = i, py = 1, color = new Color( 0.1f * i, 0, 0, 1 ) } );
 		return d;
 	}
@@ -70,7 +70,7 @@ public class ObjectJobsTest {
 		Key( KeyCode.Keypad5 );
 		Assert.Equal( ss_CameraControl.MODE_VIEW, c.GetMode() );
 		t.transform.localPosition = V( 3, 4 );
-		F( 60 );
+		F( 90 );
 		Near( V( 3, 4, -10 ), W( c ) );
 		Key( KeyCode.Backspace );
 		Assert.Equal( ss_CameraControl.MODE_FREE, c.GetMode() );
@@ -163,7 +163,7 @@ public class ObjectJobsTest {
 	public void OutAndBack() {
 		Host.Begin();
 		var go = Go( "Lift" );
-		var s = Mover<ss_MoveStraight>( go, m => { m.m_aim_pos = V( 6, 0 ); m.m_move_frame = 12; m.m_return_wait = 0.5f; } );
+		var s = Mover<ss_MoveStraight>( go, m => { m.m_aim_pos = V( 6, 0 ); m.m_move_frame = 12; m.m_return_wait = 0.5f; m.m_play_start = false; } );
 		var rider = Go( "Rider", 0, 1, 0 );
 		F( 1 );
 		go.SendMessage( "OnCollisionEnter", new Collision( rider ) );
@@ -326,18 +326,21 @@ public class ObjectJobsTest {
 		Key( KeyCode.UpArrow, 4 );
 		Input.SetKey( KeyCode.RightControl, false );
 		Near( V( 0, 5, -6 ), W( c ) );
+		c.Reset(); // no target: the camera stays where it is put
+		F( 2 );
+		Near( V( 0, 0, -10 ), P( c ) );
 		var root = Go( ss_uo.ROOT_MAIN_3D, 100 );
 		var g = Go( "Group", 10 );
 		var f = Go( "F", 1, 2, 0, root );
 		c.m_target = f;
 		c.SetTargetOffset( 0, 1, 0 );
 		c.SetMode( ss_CameraControl.MODE_FOLLOW );
-		F( 60 );
-		Near( V( 1, 3, -6 ), P( c ) );
+		F( 90 );
+		Near( V( 1, 3, -10 ), P( c ) );
 		f.transform.parent = g.transform;
 		f.transform.localPosition = V( 1, 2 );
-		F( 90 );
-		Near( V( 11, 3, -6 ), P( c ) );
+		F( 120 );
+		Near( V( 11, 3, -10 ), P( c ) );
 	}
 
 	[Fact]
@@ -355,7 +358,7 @@ public class ObjectJobsTest {
 		Near( 9, cam.orthographicSize, 0.0001f );
 		Click( 0, 320, 900 );
 		Near( V( 0, 4 ), P( t ) );
-		F( 60 );
+		F( 90 );
 		Near( V( 0, 4, -10 ), P( c ) );
 		// A drag moves the target against the finger, then half the drag again as it settles.
 		Input.touches = new[] { new Touch { position = V( 320, 700 ), deltaPosition = V( 2, 0 ), phase = TouchPhase.Moved } };
@@ -443,9 +446,12 @@ public class ObjectJobsTest {
 		m.transform.localPosition = V( 0, 0, 9 );
 		m.Move( new Vector2( 3, 0 ), 12 );
 		F( 14 );
-		m.Move( V( 3.1f, 0, 3 ) );
-		Assert.Equal( V( 3.1f, 0, 3 ), P( m ) );
+		m.Move( V( 3.005f, 0, 3 ) );
+		Assert.Equal( V( 3.005f, 0, 3 ), P( m ) );
 		Assert.False( m.IsBusy() );
+		m.Move( V( 4.005f, 0, 3 ), 120 ); // slow, but played out
+		F( 60 );
+		Near( V( 3.505f, 0, 3 ), P( m ), 0.05f );
 		m.Move( V( 9, 9, 9 ) );
 		F( 3 );
 		m.Reset();
@@ -462,13 +468,14 @@ public class ObjectJobsTest {
 		var a = lift( m => { } );
 		var b = lift( m => m.m_move_restart_count = 1 );
 		var c = lift( m => m.m_no_return = true );
+		var d = lift( m => { m.m_no_return = true; m.m_loop = false; } );
 		F( 12 );
 		Assert.True( P( a ).x == 6 && P( b ).x == 6 && P( c ).x == 6 );
 		F( 4 );
 		Assert.InRange( P( c ).x, 0.1f, 5 );
 		F( 6 );
-		Assert.Equal( new[] { 0f, 6, 6 }, new[] { P( a ).x, P( b ).x, P( c ).x } );
-		Assert.True( a.IsPlay() && !b.IsPlay() && c.IsPlay() && a.IsMoveReturn() );
+		Assert.Equal( new[] { 0f, 6, 6, 6 }, new[] { P( a ).x, P( b ).x, P( c ).x, P( d ).x } );
+		Assert.True( a.IsPlay() && !b.IsPlay() && c.IsPlay() && !d.IsPlay() && a.IsMoveReturn() );
 		F( 12 );
 		Assert.Equal( 6, P( a ).x );
 		a.StartMove( true );

@@ -48,7 +48,7 @@ public class SystemJobsTest
 		Host.Add<ss_AnimePattern>(go, a => a.Pattern.Add(new ss_AnimePatternData {
 			PlayFormat = ss_AnimePatternData.Type.LOOP, BaseFrame = 1,
 			PatternUnit = { new ss_AnimePatternUnit(), new ss_AnimePatternUnit { px = 1 } } }));
-		Assert.Equal(6f, Host.Fps.GetUpdateFrame());
+		Assert.Equal(1f, Host.Fps.GetUpdateFrame());
 		Host.Frames(61);
 		Assert.Equal(60f, float.Parse(label.Substring(4)), 3);
 		Assert.Equal(1f, Host.Fps.GetUpdateFrame(), 3);
@@ -312,7 +312,7 @@ public class SystemJobsTest
 		Assert.Equal(60f, Host.Fps.GetFrameRate());
 		Assert.Equal(1f, Host.Fps.GetUpdateFrame());
 		Host.Frames(60);
-		Assert.Equal(6f, Host.Fps.GetUpdateFrame());
+		Assert.Equal(1f, Host.Fps.GetUpdateFrame());
 		Time.timeScale = 0.5f;
 		ss_ManageFps.Pause();
 		ss_ManageFps.Pause();
@@ -330,6 +330,7 @@ public class SystemJobsTest
 		var f = Host.Fade;
 		Color got = default(Color);
 		f.SetFuncDrawSprite(c => got = c);
+		f.FadeFrameDefault = 5;
 		f.Fade();
 		Host.Frames(5);
 		Assert.Equal(1f, got.a);
@@ -345,7 +346,7 @@ public class SystemJobsTest
 		Assert.False(f.IsDraw());
 		f.FadeIn();
 		Assert.False(f.IsBusy());
-		f.Fade(new Color(1, 0, 0, 0.5f), 30);
+		f.Fade(new Color(1, 0, 0, 0.5f), 5);
 		Host.Frames(1);
 		Assert.Equal(1f, got.r);
 		Assert.Equal(0.1f, got.a, 4);
@@ -374,6 +375,11 @@ public class SystemJobsTest
 		Host.Frames(31);
 		Assert.Equal(0.2f, s.Bgm.volume);
 		Assert.False(a.isPlaying);
+		s.PlayBgm(0, false);
+		Host.Frames(10);
+		s.PlayBgm(1, false);	// a new crossfade midway still ends at the volume
+		Host.Frames(31);
+		Assert.Equal(0.2f, s.Bgm.volume);
 		s.PlayBgm(0, false);
 		Host.Frames(5);
 		s.StopBgm();

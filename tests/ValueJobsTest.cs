@@ -6,7 +6,7 @@ using Xunit;
 using D = ss_ManageValueCounter.DispType;
 
 // Jobs 26-29: counted value, number label, gauge, CSV. Until the first fps interval the
-// frame multiplier is 6, so a step of n moves 6n a frame.
+// frame multiplier is 1, so a step of n moves n a frame.
 public class ValueJobsTest {
 	static ss_ManageValueCounter Counter( D type, int digit, ss_ManageValueCounter.FuncDrawLabel show ) {
 		var c = Host.Add<ss_ManageValueCounter>( new GameObject( "Counter" ), k => { k.m_type = type; k.DigitNum = digit; } );
@@ -29,8 +29,8 @@ public class ValueJobsTest {
 		var v = Host.Add<ss_ManageValue>( new GameObject( "Value" ) );
 		v.SetValue( 600 ); // 600 / DefaultCountFrame 60: 10 a step
 		Assert.True( v.UpdateValue() );
-		Assert.Equal( 60, v.GetValue() );
-		for ( int i = 0; i < 9; i++ ) v.UpdateValue();
+		Assert.Equal( 10, v.GetValue() );
+		for ( int i = 0; i < 59; i++ ) v.UpdateValue();
 		Assert.Equal( 600, v.GetValue() );
 		Assert.False( v.IsBusy() );
 		Assert.False( v.UpdateValue() );
@@ -43,14 +43,14 @@ public class ValueJobsTest {
 		v.SetValue( 100, -1 );
 		Assert.Equal( 100, v.GetValue() );
 		Assert.False( v.IsBusy() );
-		v.SetValue( 0, 7 ); // 42 a frame: 58, 16, then 0, not below
+		v.SetValue( 0, 42 ); // 58, 16, then 0, not below
 		v.UpdateValue(); v.UpdateValue();
 		Assert.Equal( 16, v.GetValue() );
 		v.UpdateValue();
 		Assert.Equal( 0, v.GetValue() );
 		v.SetValue( 30 ); // 30 / 60 rounds to 0: at least 1
 		v.UpdateValue();
-		Assert.Equal( 6, v.GetValue() );
+		Assert.Equal( 1, v.GetValue() );
 	}
 
 	[Fact]
@@ -62,7 +62,7 @@ public class ValueJobsTest {
 		Host.Frames( 1 );
 		Assert.Equal( "Score 0", label );
 		c.SetPlaySe( "se1", 4 );
-		c.SetValue( 6000 ); // 100 a step
+		c.SetValue( 6000, 600 );
 		Host.Frames( 5 );
 		Assert.Equal( "Score 3,000", label );
 		Host.Frames( 5 );
@@ -97,7 +97,7 @@ public class ValueJobsTest {
 		var c = Counter( D.NORMAL, 8, t => label = t );
 		c.Setup( 0 );
 		c.SetDelayFrame( 12 );
-		c.SetValue( 600 ); // 10 a step
+		c.SetValue( 600, 60 );
 		Host.Frames( 6 );
 		c.SetDelayFrame( 100 );
 		Assert.Equal( "0", label );
@@ -114,10 +114,11 @@ public class ValueJobsTest {
 		var g = Gauge( 0, rates );
 		g.SetMaxCallback( go => { Assert.Same( g.gameObject, go ); maxed++; } );
 		g.SetRate( 0.5f ); // 50 over MoveFrame 10: 5 a step
-		Host.Frames( 2 );
-		Assert.Equal( new[] { 0f, 0.3f, 0.5f }, rates );
+		Host.Frames( 10 );
+		Assert.Equal( new[] { 0f, 0.05f, 0.1f }, rates.Take( 3 ) );
+		Assert.Equal( 0.5f, rates.Last() );
 		g.SetValue( 100 );
-		Host.Frames( 2 );
+		Host.Frames( 10 );
 		Assert.Equal( 1f, rates.Last() );
 		Assert.Equal( 1, maxed );
 	}
@@ -131,9 +132,11 @@ public class ValueJobsTest {
 		g.SetCallLimitOver( () => wraps++ );
 		g.SetMaxCallback( go => maxed++ );
 		g.AddValueLimitOver( 250 ); // step capped at max / MoveFrame = 10
-		Host.Frames( 6 );
-		Assert.Equal( new[] { 0f, 0.6f, 0f, 0.6f, 0f, 0.5f }, rates );
-		Assert.Equal( 2, wraps );
+		Host.Frames( 5 );
+		g.AddValueLimitOver( 200 ); // the 150 still to come stays: 450 in all
+		Host.Frames( 60 );
+		Assert.Equal( new[] { 0.9f, 0f, 0.1f }, rates.Skip( 9 ).Take( 3 ) );
+		Assert.Equal( 4, wraps );
 		Assert.Equal( 0, maxed );
 		Assert.Equal( 50, g.GetValue() );
 	}
@@ -143,12 +146,11 @@ public class ValueJobsTest {
 		Host.Begin();
 		var rates = new List<float>();
 		var g = Gauge( 12, rates );
-		g.SetValue( 50 );
+		g.SetValue( 150 );
 		Host.Frames( 8 );
-		g.SetValue( 50 ); // same aim: the running delay goes on
 		Assert.Equal( 0, g.GetValue() );
-		Host.Frames( 8 );
-		Assert.Equal( 50, g.GetValue() );
+		for ( int i = 0; i < 16; i++ ) { g.SetValue( 150 ); Host.Frames( 1 ); } // same aim over max: the running delay goes on
+		Assert.Equal( 100, g.GetValue() );
 		g.Stop = true;
 		g.SetValue( 20, 0 );
 		Assert.Equal( 0.2f, rates.Last() );
@@ -171,6 +173,8 @@ public class ValueJobsTest {
 		csv.ChangeDivideChar( ';' );
 		Assert.True( csv.ReadString( "a;b\n1;2.5" ) );
 		Assert.Equal( 2.5f, csv.GetFloat( 1, 1 ) );
+		Assert.True( csv.ReadString( "1\n2" ) ); // one column: the last row has no divider and is kept
+		Assert.Equal( 2, csv.GetInt( 0, csv.GetSizeY() - 1 ) );
 	}
 
 	[Fact]

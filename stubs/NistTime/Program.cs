@@ -19,15 +19,16 @@ public static class NistTimeServer {
 	}
 	//----
 	// Port 0 lets the OS choose one; read it from LocalEndpoint. Stop() on the listener ends it.
-	// notFound makes every answer a 404 (for tests of the failure path).
-	public static TcpListener Start( int port, bool notFound = false ) {
+	// notFound makes every answer a 404, and a body makes it a 200 with that body in place of the
+	// time (for tests of the failure paths).
+	public static TcpListener Start( int port, bool notFound = false, string body = null ) {
 		var listener = new TcpListener( IPAddress.Loopback, port );
 		listener.Start();
 		new Thread( () => {
 			try {
 				while ( true ) {
 					using ( TcpClient client = listener.AcceptTcpClient() ) {
-						try { Answer( client, notFound ); } catch ( IOException ) { }
+						try { Answer( client, notFound, body ); } catch ( IOException ) { }
 					}
 				}
 			} catch ( SocketException ) { } catch ( ObjectDisposedException ) { } catch ( InvalidOperationException ) { } // listener stopped
@@ -35,13 +36,13 @@ public static class NistTimeServer {
 		return listener;
 	}
 	//----
-	private static void Answer( TcpClient client, bool notFound ) {
+	private static void Answer( TcpClient client, bool notFound, string body ) {
 		client.ReceiveTimeout = 5000;
 		NetworkStream stream = client.GetStream();
 		var reader = new StreamReader( stream, Encoding.ASCII );
 		while ( !string.IsNullOrEmpty( reader.ReadLine() ) ) { } // request line and headers
 		long micros = ( DateTime.UtcNow - DateTime.UnixEpoch ).Ticks / 10;
-		string body = notFound ? "Not Found" : "<timestamp time=\"" + micros + "\"/>";
+		body = notFound ? "Not Found" : body ?? "<timestamp time=\"" + micros + "\"/>";
 		string head = "HTTP/1.1 " + ( notFound ? "404 Not Found" : "200 OK" ) + "\r\nContent-Type: text/xml\r\n"
 			+ "Content-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
 		stream.Write( Encoding.ASCII.GetBytes( head + body ) );
