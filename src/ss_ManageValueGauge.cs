@@ -144,17 +144,13 @@ public class ss_ManageValueGauge : ss_ManageValue {
 		SetValue( val, speed, false );
 	}
 	public void SetValue(int val, int speed, bool is_limit_over) {
+		int aim = ss_u.Clampi(val, 0, m_max);
 		int limit_over = ( is_limit_over && val >= m_max ) ? val - m_max : -1;
 
 		// Setting the same aim and carry-over again does nothing, keeping the current speed and delay.
-		if( m_aim != ss_u.Clampi(val, 0, m_max) || m_limit_over != limit_over ) {
-			m_aim = ss_u.Clampi(val, 0, m_max);
-			m_limit_over = -1;
-			if (is_limit_over) {
-				if (val >= m_max) {
-					m_limit_over = val - m_max;
-				}
-			}
+		if( m_aim != aim || m_limit_over != limit_over ) {
+			m_aim = aim;
+			m_limit_over = limit_over;
 			SetSpeed(speed);
 			// Speed 0 sets the value at once with no delay.
 			if (speed == 0) {
