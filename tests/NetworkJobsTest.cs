@@ -4,7 +4,7 @@ using Xunit;
 using UD = ss_NetworkUserData;
 
 /// <summary>
-/// Jobs 32 to 37: the connection GUI, the level load over the network, entry, seats and
+/// The jobs: the connection GUI, the level load over the network, entry, seats and
 /// migration, game sync, room data and the network debug text; then the rules they rest on.
 /// </summary>
 public class NetworkJobsTest
@@ -73,7 +73,7 @@ public class NetworkJobsTest
 	}
 
 	[Fact]
-	public void Job32_ConnectionGui_ClientJoinsListedHost()
+	public void ConnectionGui_ClientJoinsListedHost()
 	{
 		Begin();
 		Listed("near");
@@ -104,7 +104,7 @@ public class NetworkJobsTest
 	}
 
 	[Fact]
-	public void Job32_AutoMode()
+	public void AutoMode()
 	{
 		Begin(true);
 		Listed("mig", ss_SyncBase.MIG_SERVER_GROUP);
@@ -127,7 +127,7 @@ public class NetworkJobsTest
 	}
 
 	[Fact]
-	public void Job33_LevelLoad_ServerGoesToStage()
+	public void LevelLoad_ServerGoesToStage()
 	{
 		Begin();
 		Entrance();
@@ -181,7 +181,7 @@ public class NetworkJobsTest
 	}
 
 	[Fact]
-	public void Job33_DisconnectBackToEntrance()
+	public void DisconnectBackToEntrance()
 	{
 		ss_SyncBase sync = Serve();
 		UD.AddExp(150);
@@ -217,7 +217,7 @@ public class NetworkJobsTest
 	}
 
 	[Fact]
-	public void Job34_Seats()
+	public void Seats()
 	{
 		ss_SyncBase sync = Serve();
 		Network.sent.Clear();
@@ -269,7 +269,7 @@ public class NetworkJobsTest
 	}
 
 	[Fact]
-	public void Job34_MigrationToNewHost()
+	public void MigrationToNewHost()
 	{
 		Client("host", null, "c2");
 		var debug = GameObject.Find("DebugText").GetComponent<TextMesh>();
@@ -302,7 +302,7 @@ public class NetworkJobsTest
 	}
 
 	[Fact]
-	public void Job35_GameSync()
+	public void GameSync()
 	{
 		var sync = (ss_SyncGame)Serve();
 		var ev = Host.Add<Ev>(new GameObject("Ev"));
@@ -329,7 +329,7 @@ public class NetworkJobsTest
 	}
 
 	[Fact]
-	public void Job36_RoomData()
+	public void RoomData()
 	{
 		Begin();
 		UD.m_mine.SetNetwork("g0", 0);
@@ -362,7 +362,7 @@ public class NetworkJobsTest
 	}
 
 	[Fact]
-	public void Job37_NetworkDebugText()
+	public void NetworkDebugText()
 	{
 		Begin();
 		var text = Host.Add<TextMesh>(new GameObject("Dbg"));

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Jobs 12-25 and 31: cameras, sprite and texture animation, object moves, follows and child search.
+// The jobs: cameras, sprite and texture animation, object moves, follows and child search.
 public class ObjectJobsTest {
 	static GameObject Go( string n, float x = 0, float y = 0, float z = 0, GameObject parent = null ) {
 		var g = new GameObject( n );

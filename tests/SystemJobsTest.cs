@@ -3,7 +3,7 @@ using Xunit;
 using P = ss_SystemPad;
 using D = ss_SystemInput.TouchDir;
 
-// Jobs 1-11: frame rate, fade, sound, pad, gestures, touch slide and tilt.
+// The jobs: frame rate, fade, sound, pad, gestures, touch slide and tilt.
 public class SystemJobsTest
 {
 	// The mouse (button 0) at x,y, held or not, for n frames.
@@ -36,7 +36,7 @@ public class SystemJobsTest
 		M(x0 + dx * (n - 1), 500, false, 2);
 	}
 
-	//=== 1 ===
+	//=== jobs ===
 	[Fact]
 	public void FrameRateAndPause()
 	{
@@ -68,7 +68,6 @@ public class SystemJobsTest
 		Assert.NotEqual(cell, go.GetComponent<Renderer>().material.mainTextureOffset);
 	}
 
-	//=== 2 ===
 	[Fact]
 	public void ScreenFade()
 	{
@@ -96,7 +95,6 @@ public class SystemJobsTest
 		Assert.True(drawn.position.x <= 0 && drawn.position.x + drawn.position.width >= Screen.width);
 	}
 
-	//=== 3 ===
 	[Fact]
 	public void Sound()
 	{
@@ -130,7 +128,6 @@ public class SystemJobsTest
 		Assert.Null(s.PlaySe(0));
 	}
 
-	//=== 4 ===
 	[Fact]
 	public void Pad()
 	{
@@ -158,7 +155,6 @@ public class SystemJobsTest
 		Assert.Equal(new Vector2(5, 6), p.GetTouchPos());
 	}
 
-	//=== 5 ===
 	[Fact]
 	public void TapGestures()
 	{
@@ -176,7 +172,6 @@ public class SystemJobsTest
 		Assert.True(tap.IsLongTap());
 	}
 
-	//=== 6 ===
 	[Fact]
 	public void Flick()
 	{
@@ -190,7 +185,6 @@ public class SystemJobsTest
 		Assert.False(f.IsFlick());
 	}
 
-	//=== 7 ===
 	[Fact]
 	public void Slide()
 	{
@@ -204,7 +198,6 @@ public class SystemJobsTest
 		Assert.False(s.IsSlide());
 	}
 
-	//=== 8 ===
 	[Fact]
 	public void Pinch()
 	{
@@ -224,7 +217,6 @@ public class SystemJobsTest
 		Assert.Equal(500f, p.GetPinchValue());
 	}
 
-	//=== 9 ===
 	[Fact]
 	public void DragAndThrow()
 	{
@@ -244,7 +236,6 @@ public class SystemJobsTest
 		Assert.Equal(0.54f, target.transform.localPosition.x, 4);
 	}
 
-	//=== 10 ===
 	[Fact]
 	public void TouchSlide()
 	{
@@ -273,7 +264,6 @@ public class SystemJobsTest
 		Assert.True(s.IsPinchIn());
 	}
 
-	//=== 11 ===
 	[Fact]
 	public void Tilt()
 	{

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using D = ss_ManageValueCounter.DispType;
 
-// Jobs 26-29: counted value, number label, gauge, CSV. Until the first fps interval the
+// The jobs: counted value, number label, gauge, CSV. Until the first fps interval the
 // frame multiplier is 1, so a step of n moves n a frame.
 public class ValueJobsTest {
 	static ss_ManageValueCounter Counter( D type, int digit, ss_ManageValueCounter.FuncDrawLabel show ) {
@@ -24,7 +24,7 @@ public class ValueJobsTest {
 	}
 
 	[Fact]
-	public void Job26CountedValue() {
+	public void CountedValue() {
 		Host.Begin();
 		var v = Host.Add<ss_ManageValue>( new GameObject( "Value" ) );
 		v.SetValue( 600 ); // 600 / DefaultCountFrame 60: 10 a step
@@ -54,7 +54,7 @@ public class ValueJobsTest {
 	}
 
 	[Fact]
-	public void Job27NumberLabel() {
+	public void NumberLabel() {
 		Host.Begin();
 		string label = null;
 		var c = Counter( D.COMMA, 8, t => label = t );
@@ -107,7 +107,7 @@ public class ValueJobsTest {
 	}
 
 	[Fact]
-	public void Job28Gauge() {
+	public void GaugeMovesToAim() {
 		Host.Begin();
 		var rates = new List<float>();
 		int maxed = 0;
@@ -160,7 +160,7 @@ public class ValueJobsTest {
 	}
 
 	[Fact]
-	public void Job29Csv() {
+	public void Csv() {
 		Player.Reset();
 		var csv = new ss_ParserCsv();
 		Assert.True( csv.ReadCsv( "value_jobs" ) );
