@@ -56,8 +56,8 @@ public class DateTimeNist
 
                     StreamReader stream = new StreamReader(response.GetResponseStream());
 
-                    var matches = Regex.Match(stream.ReadToEnd(), @"(?<=\btime="")[^""]*");
-                    string time = matches.Value;
+                    var match = Regex.Match(stream.ReadToEnd(), @"(?<=\btime="")[^""]*");
+                    string time = match.Value;
                     // The attribute value is divided by 1000 to get milliseconds, e.g. "2500000"
                     // gives 2500 ms after the epoch.
                     double milliseconds = Convert.ToInt64(time) / 1000.0;

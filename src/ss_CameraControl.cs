@@ -359,13 +359,13 @@ public class ss_CameraControl : MonoBehaviour {
 
 		if(pos.x < me.x) { angle	= 180 + (180 - angle); }
 
-		int		howt	= (int)(angle / 22.5f);
+		int		sector	= (int)(angle / 22.5f);
 		int		dir		= 0;
 
-		if(howt == 0 || howt == 15) {
+		if(sector == 0 || sector == 15) {
 			dir		= 0;
 		} else {
-			dir		= ((howt-1) / 2) + 1;
+			dir		= ((sector-1) / 2) + 1;
 		}
 		Vector2	val		= Vector2.zero;
 		float	speed	= m_speed * 4;

@@ -201,8 +201,8 @@ public class ss_NetworkLevelLoad : MonoBehaviour
 	{
 		GameObject text_obj = transform.FindChild("Info").gameObject;
 		if( text_obj ){
-			TextMesh email = text_obj.GetComponent<TextMesh>();
-			email.text = "";
+			TextMesh text = text_obj.GetComponent<TextMesh>();
+			text.text = "";
 		}
 	}
 }

@@ -22,15 +22,15 @@ public class ss_ObjectRolling : MonoBehaviour {
 		m_default_frame = m_play_frame; 
 	} 
 	private void Start() { 
-		Vector3 ask = transform.localRotation.eulerAngles; 
+		Vector3 euler = transform.localRotation.eulerAngles; 
 		// The first axis whose angle, in hundredths, is not a multiple of 90 sets the tracked
 		// angle, stored negated.
-		if ( (int)( ask.x * 100 ) % 90 != 0  ) {
-			m_rough_degree = -ask.x; 
-		} else if ( (int)( ask.y * 100 ) % 90 != 0 ) {
-			m_rough_degree = -ask.y; 
-		} else if ( (int)( ask.z * 100 ) % 90 != 0 ) {
-			m_rough_degree = -ask.z; 
+		if ( (int)( euler.x * 100 ) % 90 != 0  ) {
+			m_rough_degree = -euler.x; 
+		} else if ( (int)( euler.y * 100 ) % 90 != 0 ) {
+			m_rough_degree = -euler.y; 
+		} else if ( (int)( euler.z * 100 ) % 90 != 0 ) {
+			m_rough_degree = -euler.z; 
 		} 
 		FixableRoughDegree(); 
 		if ( m_play_default ) Play( m_default_frame ); 

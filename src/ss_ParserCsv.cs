@@ -39,9 +39,9 @@ public class ss_ParserCsv {
 		if ( text != null ) { 
 			m_text_nl = text.Split('\n'); 
 			if ( m_text_nl.Length > 0 ) { 
-				string[] nl = m_text_nl[0].Split(DIV_C); 
+				string[] cells = m_text_nl[0].Split(DIV_C); 
 				// The width comes from the first row only; other rows may differ.
-				m_line_x = nl.Length; 
+				m_line_x = cells.Length; 
 			} 
 			m_line_y = m_text_nl.Length; 
 			m_line_y_current = -1; 
@@ -50,8 +50,8 @@ public class ss_ParserCsv {
 			if ( m_line_y > 0 ) { 
 				// A last row with no divider in a text of several columns, or an empty last row such
 				// as the text after a final newline, is dropped from the count.
-				string[] lines = m_text_nl[ m_line_y - 1 ].Split(DIV_C); 
-				if ( lines.Length <= 1 && ( m_line_x > 1 || lines[0].Trim().Length == 0 ) ) { 
+				string[] cells = m_text_nl[ m_line_y - 1 ].Split(DIV_C); 
+				if ( cells.Length <= 1 && ( m_line_x > 1 || cells[0].Trim().Length == 0 ) ) { 
 					m_line_y --; 
 				} 
 			} 

@@ -61,10 +61,10 @@ public class ss_SystemGyro : MonoBehaviour
 
 	public void DebugDraw()
 	{
-		TextMesh tex = gameObject.GetComponent<TextMesh>();
-		if(tex)
+		TextMesh text = gameObject.GetComponent<TextMesh>();
+		if(text)
 		{
-			tex.text = 
+			text.text = 
 			"R "+Input.gyro.rotationRate.ToString() + "  G "+Input.gyro.gravity.ToString();
 		}
 		else if(gameObject.GetComponent<GUIText>())
