@@ -93,9 +93,9 @@ public class ss_SyncBase : MonoBehaviour
 	// ルームトップへ
 	public static void DestroySyncAll()
 	{
-		ss_SyncBase[] sTObjs = FindObjectsOfType(typeof(ss_SyncBase)) as ss_SyncBase[];
-		foreach(ss_SyncBase sTObj in sTObjs){
-			Destroy(sTObj.gameObject);
+		ss_SyncBase[] syncs = FindObjectsOfType(typeof(ss_SyncBase)) as ss_SyncBase[];
+		foreach(ss_SyncBase sync in syncs){
+			Destroy(sync.gameObject);
 		}
 	}
 
@@ -118,7 +118,7 @@ public class ss_SyncBase : MonoBehaviour
 		// クライアント連絡中
 		if(m_client_dis < 0)
 		{
-			bool[] check_enable = new bool[8];
+			bool[] check_enable = new bool[ss_NetworkUserData.USER_LIMIT];
 			NetworkPlayer new_player = new NetworkPlayer();
 			bool try_entry = false;
 
@@ -144,7 +144,7 @@ public class ss_SyncBase : MonoBehaviour
 			}
 
 			// 誰か接続が途切れてニューク
-			for(int i=1;i<8; i++)
+			for(int i=1;i<ss_NetworkUserData.USER_LIMIT; i++)
 			{
 				ss_NetworkUserData.PersonalData data = ss_NetworkUserData.m_personal[i];
 				if(data.net.enable == true && data.net.disconnect == false)
@@ -380,21 +380,21 @@ public class ss_SyncBase : MonoBehaviour
 
 		// チェック用
 		int min_num = 0;
-		int temp_nm = 0;
-		for(int i=1;i<8; i++)
+		int user_count = 0;
+		for(int i=1;i<ss_NetworkUserData.USER_LIMIT; i++)
 		{
 			ss_NetworkUserData.PersonalData data = ss_NetworkUserData.m_personal[i];
 			if(data.net.enable == true)
 			{
-				if(temp_nm == 0)
+				if(user_count == 0)
 					min_num = i;
 
-				temp_nm++;
+				user_count++;
 			}
 		}
 
 		// 残り人数が 2 人以上ならば
-		if(temp_nm >= 2)
+		if(user_count >= 2)
 		{
 			// 終了待ちの時間
 			m_mig_guid = ss_NetworkUserData.m_personal[min_num].net.guid;
@@ -421,7 +421,7 @@ public class ss_SyncBase : MonoBehaviour
 		}
 		else
 		{
-			DebugText("Continuation is impossible. count = "+temp_nm);
+			DebugText("Continuation is impossible. count = "+user_count);
 		}
 
 		return m_mig_try;
@@ -450,7 +450,7 @@ public class ss_SyncBase : MonoBehaviour
 
 			bool all = true;
 			int count = 0;
-			for(int i=1;i<8; i++)
+			for(int i=1;i<ss_NetworkUserData.USER_LIMIT; i++)
 			{
 				ss_NetworkUserData.PersonalData data = ss_NetworkUserData.m_personal[i];
 				if(data.net.enable == true && data.net.disconnect == false)
@@ -588,7 +588,7 @@ public class ss_SyncBase : MonoBehaviour
 	// ユーザー番号の範囲確認
 	private static bool IsUserIndex(int index)
 	{
-		return (index >= 0 && index < 8);
+		return (index >= 0 && index < ss_NetworkUserData.USER_LIMIT);
 	}
 
 	// Debug用

@@ -115,7 +115,7 @@ public class ss_SyncGame : ss_SyncBase
 	// ユーザー番号の範囲確認
 	private static bool IsUserNum(int num)
 	{
-		return (num >= 0 && num < 8);
+		return (num >= 0 && num < ss_NetworkUserData.USER_LIMIT);
 	}
 
 
