@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class ss_MoveAttenuation : MonoBehaviour {
 	/// <summary>
-	/// These constants come as they stand and are not derived from the code shown.
+	/// TOTAL_COS90 is the sum of cos 0° to cos 89°, the weights of the ANGLE_MAX steps.
 	/// </summary>
 	const float	TOTAL_COS90 = 57.79434f;
 	const int	ANGLE_MAX = 90;
@@ -54,7 +54,7 @@ public class ss_MoveAttenuation : MonoBehaviour {
 				{
 					// The weight falls from cos 0° to near cos 89°, easing the motion to a stop
 					// over 90 steps.
-					float	rate       = Mathf.Cos( 0.017453292f * m_angle );
+					float	rate       = Mathf.Cos( Mathf.Deg2Rad * m_angle );
 					pos += m_speed * rate * pass;
 				}
 				m_frame -= pass;
@@ -89,10 +89,10 @@ public class ss_MoveAttenuation : MonoBehaviour {
 		Vector3 cur = Target.localPosition;
 
 		// frame must not be 0. The move is relative to the current local position.
-		Vector3 spd = ( aim - cur ) / (float)frame;
+		Vector3 spd = ( aim - cur ) / frame;
 		m_speed = spd * SPEED_RATE;
 		m_aim = aim;
-		m_step = frame  / 90f;
+		m_step = (float)frame / ANGLE_MAX;
 		m_frame = m_step;
 		m_angle = 0;
 		m_play = true;
