@@ -27,7 +27,6 @@ public static class ComponentExtensions
     public static GameObject FindDeep (this Component self, string name, bool includeInactive)
     {
 		Transform childTr; 
-		GameObject childObj; 
 
 		// The result includes self's own Transform, so self's object can match its own name.
 		Transform[] arrTr = self.GetComponentsInChildren<Transform>(includeInactive);
@@ -37,8 +36,7 @@ public static class ComponentExtensions
 			// The first match in array order wins; later objects with the same name are never
 			// returned.
 			if (childTr.name == name){
-				childObj = childTr.gameObject;
-				return childObj;
+				return childTr.gameObject;
 			}
 		}
 		return null;

@@ -302,8 +302,8 @@ public class ss_AnimePattern : MonoBehaviour {
 			m_pat_num	= num;
 			// At least one frame per cell even when frame_add makes the sum zero or negative.
 			m_aim_frame	= ss_u.Clamp(
-				(float)m_current.BaseFrame +
-				(float)unit.frame_add,
+				m_current.BaseFrame +
+				unit.frame_add,
 				1, 1000);									// 進む必要フレーム
 			m_pat_frame	= 0;								// 経過フレーム
 

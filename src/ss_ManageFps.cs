@@ -55,7 +55,7 @@ public class ss_ManageFps : MonoBehaviour
 		float dif = Time.realtimeSinceStartup - m_time;
 		if(dif >= m_interval)
 		{
-			m_rate	= (float)m_frame / dif; 
+			m_rate	= m_frame / dif; 
 			m_time	= Time.realtimeSinceStartup;
 			m_frame = 0;
 

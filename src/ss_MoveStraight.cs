@@ -82,8 +82,7 @@ public class ss_MoveStraight : MonoBehaviour {
 		if ( !m_play ) return; 
 		if ( m_target && m_move.IsBusy() ) { 
 			// Adds the same per-frame step to the touching object so it rides along.
-			Vector3 acc = m_target.transform.localPosition + m_move.GetSpeed(); 
-			m_target.transform.localPosition = acc; 
+			m_target.transform.localPosition += m_move.GetSpeed(); 
 		} 
 	} 
 	private void OnCollisionEnter ( Collision info ) { 

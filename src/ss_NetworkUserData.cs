@@ -690,7 +690,6 @@ public class ss_NetworkUserData : MonoBehaviour
 	/** AIで指定した値を人数にセットする */
 	public static void	FillSeatAi(int level, int param)
 	{
-		int user = 0;
 		for(int s=0; s<SEAT_LIMIT; ++s) {
 			if(m_room.seat_user[s] < 0) {
 				// The first user index with no existing record and no connection takes the seat.
@@ -712,7 +711,6 @@ public class ss_NetworkUserData : MonoBehaviour
 						break;
 					}
 				}
-				++user;
 			}
 		}
 	}

@@ -32,8 +32,7 @@ public class ss_ObjectMove : MonoBehaviour {
 					transform.localPosition = m_aim; 
 					m_play = false; 
 				} else { 
-					Vector3 aim = transform.localPosition + m_speed * fm; 
-					transform.localPosition = aim; 
+					transform.localPosition += m_speed * fm; 
 				} 
 			} 
 		} 
