@@ -169,7 +169,7 @@ public class ss_ManageValueGauge : ss_ManageValue {
 		// is capped at max / MoveFrame. A carry-over still pending is added to the new total.
 		int diff = Mathf.Abs( m_aim - val );
 		SetValue(
-			m_aim+Math.Max( m_limit_over, 0 )+val,
+			m_aim+Mathf.Max( m_limit_over, 0 )+val,
 			ss_u.Clampi( diff / MoveFrame, 1, ss_u.Clampi( m_max / MoveFrame, 1, m_max ) ),
 			true );
 	}
